@@ -1,12 +1,10 @@
 using System.Linq;
 using System.Collections.Generic;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Prism.Events;
 using Zensaro.AnalysisApplication.ViewModel;
 using Zensaro.AnalysisApplication.Infrastructure;
 using Zensaro.WorkflowFramework;
-using Zensaro.Calvin.Data;
-using Zensaro.Calvin.Utilities;
 using Zensaro.Calvin.Parameter;
 using System;
 using System.Collections;
@@ -86,8 +84,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         /// </summary>
         internal bool HaveSameItems(IEnumerable<InputColumn> self, IEnumerable<InputColumn> other)
         {
-            self = self.Where(c => (c.ColumnType == ColumnType.CelFile && c.DisplayIndex != -1) || (c.ColumnType == ColumnType.RefModelFile));
-            other = other.Where(c => (c.ColumnType == ColumnType.CelFile && c.DisplayIndex != -1) || (c.ColumnType == ColumnType.RefModelFile));
+            self = self.Where(c => (c.ColumnType == ColumnType.CELFile && c.DisplayIndex != -1) || (c.ColumnType == ColumnType.RefModelFile));
+            other = other.Where(c => (c.ColumnType == ColumnType.CELFile && c.DisplayIndex != -1) || (c.ColumnType == ColumnType.RefModelFile));
 
             // Equal counts with both membership checks means the same names, unless a name
             // repeats; e.g. {A,A,B} and {A,B,B} compare equal.

@@ -5,7 +5,7 @@ using Zensaro.Core.Common;
 using Zensaro.WorkflowFramework;
 using IxmelorUtils;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 using System;
 using System.Collections.Generic;
@@ -502,7 +502,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 EventAggregator.GetEvent<ResponseEvent>().Publish(new TransferEventArgs
                 {
                     ModuleName = "AnalysisSetupModule",
-                    TransType = TransferType.SwitchPage,
+                    TransType = TransferType.C2AsubmitTask,
                     SendContent = "WorkflowDashboardModule"
                 });
 
@@ -520,21 +520,21 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             // This replies to a keep-pair request with a clone of the current table, so the
             // receiver cannot modify the live table.
-            if (transArgs.TransType.Equals(TransferType.API_Request) && transArgs.SendContent.ToString().Equals("KeepPair"))
+            if (transArgs.TransType.Equals(TransferType.C2APullData) && transArgs.SendContent.ToString().Equals("KeepPair"))
             {
                 var para = new PairParameter();
                 para.ArrayType = CurrentAnalysisType.ArrayType;
                 para.Table = Table.Clone() as InputTable;
                 EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs
                 {
-                    TransType = TransferType.API_Response,
+                    TransType = TransferType.A2CPublishData,
                     SendContent = para
                 });
 
                 return;
             }
 
-            if (transArgs.TransType.Equals(TransferType.SendKeepListToAnalysis))
+            if (transArgs.TransType.Equals(TransferType.C2AbackPairParameter))
             {
                 var para = transArgs.SendContent as PairParameter;
                 if (para != null)
@@ -556,7 +556,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                             //Refresh the Keep list only
                             EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs
                             {
-                                TransType = TransferType.KeepPairUsed
+                                TransType = TransferType.AnotherKeepPairChange
                             });
                         }
                     }

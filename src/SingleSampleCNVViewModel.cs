@@ -16,7 +16,7 @@ using Zensaro.Core.Common;
 using Zensaro.WorkflowFramework;
 
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 {
@@ -24,9 +24,9 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
     {
         private readonly SingleSampleCNVView _view;
         private readonly IAnalysisData _analysisData;
-        private readonly IAffxTransmiss _transmiss = null;
+        private readonly IIxmelorTransmiss _transmiss = null;
 
-        private readonly string[] _outputFiles = new string[] { AffxResource.ARRSearchPattern, AffxResource.AuditSearchPattern, AffxResource.LogSearchPattern, AffxResource.MD5SearchPattern };
+        private readonly string[] _outputFiles = new string[] { IxmelorResource.ARRSearchPattern, IxmelorResource.AuditSearchPattern, IxmelorResource.LogSearchPattern, IxmelorResource.MD5SearchPattern };
 
         private IMessageBoxService _messageBox = null;
 
@@ -35,7 +35,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         private AnnotationDatabase _currentAnnotationDatabase;
         private bool _useRecentering;
 
-        private string _selectFilesRecords = string.Format(AffxResource.TotalRecords, 0);
+        private string _selectFilesRecords = string.Format(IxmelorResource.TotalRecords, 0);
 
         private readonly ViewProperty<string> _outputFolderProperty = new ViewProperty<string>(string.Empty);
         private readonly ViewProperty<string> _suffixProperty = new ViewProperty<string>(string.Empty);
@@ -56,7 +56,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             // OutputFolder is assigned before the services are resolved, so its setter's submit
             // check runs when no analysis type is set yet and reports that first.
             OutputFolder = this.SystemConfiguration.OutputResultsPath;
-            _transmiss = Container.Resolve<IAffxTransmiss>();
+            _transmiss = Container.Resolve<IIxmelorTransmiss>();
             _analysisData = Container.Resolve<IAnalysisData>();
             _messageBox = Container.Resolve<IMessageBoxService>();
             SetCanSubmit(true, string.Empty);
@@ -142,7 +142,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     // Every failure is logged, but only a WarningException is shown to the user.
                     // The finally block still raises the change notification, so the bound
                     // selection shows the new value even when the annotation lookup failed.
-                    string str = string.Format(AffxResource.LogFormat, MethodBase.GetCurrentMethod().Name, ex.Message, ex.Source, ex.StackTrace);
+                    string str = string.Format(IxmelorResource.LogFormat, MethodBase.GetCurrentMethod().Name, ex.Message, ex.Source, ex.StackTrace);
                     this.Logger.Write(str, Category.Exception, Severity.High);
                     if (ex.GetType() == typeof(WarningException))
                     {
@@ -174,7 +174,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             var cfsvm = CelFileSelectionVM as CelFileSelectionTableViewModel;
             if (cfsvm != null)
-                SelectFilesRecords = string.Format(AffxResource.TotalRecords, cfsvm.Rows.Count);
+                SelectFilesRecords = string.Format(IxmelorResource.TotalRecords, cfsvm.Rows.Count);
 
             VerifySubmitEnabled();
         }
@@ -275,7 +275,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             }
 
             
-            var transmiss = Container.Resolve<IAffxTransmiss>();
+            var transmiss = Container.Resolve<IIxmelorTransmiss>();
             var optParameters = new Dictionary<string, string>();
             optParameters.Add("analysis", analysis);
 
@@ -321,7 +321,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 GettingLatestUserSetting();
                 OnAnalysisTypeChanged();
 
-                EventAggregator.GetEvent<ResponseEvent>().Publish(new TransferEventArgs { ModuleName = "AnalysisSetupModule", TransType = TransferType.ForwardSend, SendContent = "WorkflowDashboardModule" });
+                EventAggregator.GetEvent<ResponseEvent>().Publish(new TransferEventArgs { ModuleName = "AnalysisSetupModule", TransType = TransferType.C2AsubmitTask, SendContent = "WorkflowDashboardModule" });
 
                 return true;
             }
@@ -571,8 +571,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 if (this.CurrentAnalysisType != null)
                 {
                     this._celFileSelectionVM = new CelFileSelectionTableViewModel(Table, 
-                                                                                  this.Container.Resolve<IAffxAnalysisOpenFileServiceAddSourceDialog>(), 
-                                                                                  this.Container.Resolve<IAffxSaveFileDialogService>(),
+                                                                                  this.Container.Resolve<IIxmelorAnalysisOpenFileServiceAddSourceDialog>(), 
+                                                                                  this.Container.Resolve<IIxmelorSaveFileDialogService>(),
                                                                                   this.Container.Resolve<IMessageBoxService>(),
                                                                                   this.Logger,
                                                                                   this.CurrentAnalysisType.ArrayType,                                                                                 
@@ -614,7 +614,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             }
             catch (System.Exception ex)
             {
-                string str = string.Format(AffxResource.LogFormat, MethodBase.GetCurrentMethod().Name, ex.Message, ex.Source, ex.StackTrace);
+                string str = string.Format(IxmelorResource.LogFormat, MethodBase.GetCurrentMethod().Name, ex.Message, ex.Source, ex.StackTrace);
                 this.Logger.Write(str, Category.Exception, Severity.High);
             }
 
@@ -641,7 +641,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     string missingFiles = null;
                     foreach (KeyValuePair<string, string> kvp in setting.Settings)
                     {
-                        if (kvp.Key == AffxResource.UserSettingReferenceModelFileKey)
+                        if (kvp.Key == IxmelorResource.UserSettingReferenceModelFileKey)
                         {
                             // Stored model paths are relative to the library path. A saved model
                             // that no longer exists on disk is collected into the missing-files
@@ -690,7 +690,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
         protected override void OnKeepPairListEvent(TransferEventArgs transArgs)
         {
-            if (transArgs.TransType.Equals(TransferType.ReceiveSend) && transArgs.SendContent.ToString().Equals("KeepPair"))
+            if (transArgs.TransType.Equals(TransferType.C2APullData) && transArgs.SendContent.ToString().Equals("KeepPair"))
             {
                 PairParameter tempPair = new PairParameter();
                 tempPair.OutputFolder = OutputFolder;
@@ -698,9 +698,9 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 tempPair.AnalysisSuffix = AnalysisSuffix;
                 // A clone is sent so later edits to this table do not change the saved pair list.
                 tempPair.Table = Table.Clone();
-                EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs() { TransType = TransferType.Send, SendContent = tempPair });
+                EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs() { TransType = TransferType.A2CPublishData, SendContent = tempPair });
             }
-            else if (transArgs.TransType.Equals(TransferType.Receive))
+            else if (transArgs.TransType.Equals(TransferType.C2AbackPairParameter))
             {
                 PairParameter tempPair = transArgs.SendContent as PairParameter;
                 if (tempPair != null && tempPair.Table is InputTable)
@@ -716,7 +716,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                         var cfsvm = CelFileSelectionVM as CelFileSelectionTableViewModel;
                         if (cfsvm != null)
                             cfsvm.UpdateTable(tempTable);
-                        EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs() { TransType = TransferType.PublishedPairList });
+                        EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs() { TransType = TransferType.AnotherKeepPairChange });
 
                     }
                 }
@@ -781,7 +781,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
         private void OutputFolderCommandFunction()
         {
-            var outputFolderDialog = this.Container.Resolve<IAffxAnalysisSelectLocationService>().New();
+            var outputFolderDialog = this.Container.Resolve<IIxmelorAnalysisSelectLocationService>().New();
             outputFolderDialog.ShowEnableOtherLocations = false;
             outputFolderDialog.EnableInputBox = true;
 

@@ -19,7 +19,7 @@ using Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection;
 using Zensaro.WorkflowFramework;
 
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using Utilities;
 
 #endregion
