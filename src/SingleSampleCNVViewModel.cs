@@ -599,7 +599,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                         // Without recentering the row holding those controls is collapsed to zero
                         // height. Nothing here sets the row height back, and _showRecentering is
                         // never set back to hidden.
-                        _view.gridSetup.RowDefinitions[3].Height = new GridLength(0);
+                        _view.gridSetup.RowDefinitions[4].Height = new GridLength(0);
                     }
 
                     OnPropertyChanged("ShowRecentering");

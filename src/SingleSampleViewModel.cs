@@ -812,7 +812,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     if (recenter.IsRecenteringAvailable(CurrentAnalysisType.DbName))
                         _showRecentering.Value = Visibility.Visible;
                     else
-                        _view.gridSetup.RowDefinitions[3].Height = new GridLength(0);
+                        _view.gridSetup.RowDefinitions[4].Height = new GridLength(0);
                        
                     OnPropertyChanged("ShowRecentering");
                     UseRecentering = false;
