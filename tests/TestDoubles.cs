@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Zensaro.AnalysisApplication.Infrastructure;
 using Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection;
 using Zensaro.Core.Common;
@@ -87,6 +88,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
     internal class TableFixture : IDisposable
     {
         public const string SingleSampleWorkflow = "Library/OncoScan.SingleSample.xml";
+        public const string ReferenceModelWorkflow = "Library/OncoScan.ReferenceModel.xml";
 
         public TableFixture(string workflowFile = SingleSampleWorkflow)
         {
@@ -112,6 +114,34 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public string PathOf(string fileName)
         {
             return Path.Combine(Folder, fileName);
+        }
+
+        /// <summary>
+        /// Writes a CEL file whose header names the array id.
+        /// </summary>
+        public string WriteCel(string fileName, string arrayId)
+        {
+            File.WriteAllText(PathOf(fileName), "zensaro-calvin-array\tzensaro-array-id\t" + arrayId + "\n");
+            return PathOf(fileName);
+        }
+
+        /// <summary>
+        /// Writes an ARR file of the array ids with one user attribute and its values.
+        /// </summary>
+        public void WriteArr(string fileName, string[] arrayIds, string attribute, params string[] values)
+        {
+            new XElement("ArraySet",
+                arrayIds.Select(id => new XElement("PhysicalArray", new XAttribute("GUID", id))),
+                new XElement("UserAttribute", new XAttribute("Name", attribute), values.Select(v => new XElement("Value", v))))
+                .Save(PathOf(fileName));
+        }
+
+        /// <summary>
+        /// The input table's value of the named column in the row.
+        /// </summary>
+        public string InputValue(int row, string columnName)
+        {
+            return Table.Rows[row][Table.Columns.First(c => c.ColumnName == columnName)];
         }
 
         /// <summary>

@@ -1,0 +1,47 @@
+using System.IO;
+using Xunit;
+
+namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
+{
+    /// <summary>
+    /// The recentering values a single-sample analysis checks before it is submitted.
+    /// </summary>
+    public class OncoRecenteringTests
+    {
+        [Theory]
+        [InlineData("0.25", "-1.5", "")]
+        [InlineData("", "0", "RecenterNeedValue")]
+        [InlineData("0", "abc", "RecenterInvalidChar")]
+        [InlineData("2.5", "0", "RecenterBadValue")]
+        [InlineData("0", "1.1234567", "RecenterBadPrecision")]
+        public void ValidateAdjustmentSelectionsReportsTheFirstFaultOfEachValue(string tuscan, string custom, string expectedMessage)
+        {
+            var recenter = new OncoRecentering { TuscanValue = tuscan, CustomValue = custom };
+            string message = null;
+
+            recenter.ValidateAdjustmentSelections(ref message);
+
+            string resource = expectedMessage == "" ? "" : OncoScanResource.ResourceManager.GetString(expectedMessage);
+            string description = tuscan == "0" ? OncoScanResource.RecenterCustomDesc : OncoScanResource.RecenterTuscanDesc;
+            string value = tuscan == "0" ? custom : tuscan;
+            Assert.Equal(string.Format(resource, description, value), message);
+        }
+
+        [Fact]
+        public void TheCustomValueIsSentToTheAnalysisWithItsSignInverted()
+        {
+            Assert.Equal("-0.5", new OncoRecentering { CustomValue = " 0.5 " }.GetCustomValueForAnalysis());
+            Assert.Equal("0.5", new OncoRecentering { CustomValue = "-0.5" }.GetCustomValueForAnalysis());
+            Assert.Equal(string.Empty, new OncoRecentering { CustomValue = "x" }.GetCustomValueForAnalysis());
+        }
+
+        [Fact]
+        public void RecenteringIsAvailableWhenTheWorkflowOffersTheRecenteredAnalysis()
+        {
+            var recenter = new OncoRecentering();
+
+            Assert.True(recenter.IsRecenteringAvailable(Path.Combine(System.AppContext.BaseDirectory, TableFixture.SingleSampleWorkflow)));
+            Assert.False(recenter.IsRecenteringAvailable(Path.Combine(System.AppContext.BaseDirectory, TableFixture.ReferenceModelWorkflow)));
+        }
+    }
+}
