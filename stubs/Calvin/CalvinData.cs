@@ -13,13 +13,10 @@ namespace Zensaro.Calvin.Parameter
     /// </summary>
     public class NameValueParameter
     {
-        public NameValueParameter(string name, string valueString)
+        public NameValueParameter(string valueString)
         {
-            Name = name;
             ValueString = valueString;
         }
-
-        public string Name { get; private set; }
 
         public string ValueString { get; private set; }
     }
@@ -78,7 +75,7 @@ namespace Zensaro.Data.Calvin
                         header = new DataHeader();
                         calvinData.DataHeaderLevels.Add(fields[0], header);
                     }
-                    header.Parameters[fields[1]] = new NameValueParameter(fields[1], fields[2]);
+                    header.Parameters[fields[1]] = new NameValueParameter(fields[2]);
                 }
             }
         }

@@ -127,10 +127,7 @@ namespace Zensaro.AnalysisApplication.Infrastructure
     {
         public CelPropertyHandler(bool showAll)
         {
-            ShowAll = showAll;
         }
-
-        public bool ShowAll { get; private set; }
     }
 
     public enum CustomFilterMode
@@ -145,13 +142,7 @@ namespace Zensaro.AnalysisApplication.Infrastructure
     {
         public ArrayTypeFilter(string arrayType, string extension)
         {
-            ArrayType = arrayType;
-            Extension = extension;
         }
-
-        public string ArrayType { get; private set; }
-
-        public string Extension { get; private set; }
 
         public CustomFilterMode FilterMode { get; set; }
     }
