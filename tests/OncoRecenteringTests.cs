@@ -9,22 +9,25 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
     public class OncoRecenteringTests
     {
         [Theory]
-        [InlineData("0.25", "-1.5", "")]
-        [InlineData("", "0", "RecenterNeedValue")]
-        [InlineData("0", "abc", "RecenterInvalidChar")]
-        [InlineData("2.5", "0", "RecenterBadValue")]
-        [InlineData("0", "1.1234567", "RecenterBadPrecision")]
-        public void ValidateAdjustmentSelectionsReportsTheFirstFaultOfEachValue(string tuscan, string custom, string expectedMessage)
+        [InlineData("0.25", "-1.5", null, null)]
+        [InlineData("", "0", "RecenterNeedValue", "")]
+        [InlineData("0", "abc", "RecenterInvalidChar", "abc")]
+        [InlineData("2.5", "0", "RecenterBadValue", "2.5")]
+        [InlineData("0", "1.1234567", "RecenterBadPrecision", "1.1234567")]
+        public void ValidateAdjustmentSelectionsReportsTheFaultOfAValue(string tuscan, string custom, string expectedMessage, string faultyValue)
         {
             var recenter = new OncoRecentering { TuscanValue = tuscan, CustomValue = custom };
             string message = null;
 
             recenter.ValidateAdjustmentSelections(ref message);
 
-            string resource = expectedMessage == "" ? "" : OncoScanResource.ResourceManager.GetString(expectedMessage);
-            string description = tuscan == "0" ? OncoScanResource.RecenterCustomDesc : OncoScanResource.RecenterTuscanDesc;
-            string value = tuscan == "0" ? custom : tuscan;
-            Assert.Equal(string.Format(resource, description, value), message);
+            if (expectedMessage == null)
+            {
+                Assert.Equal(string.Empty, message);
+                return;
+            }
+            string description = faultyValue == tuscan ? OncoScanResource.RecenterTuscanDesc : OncoScanResource.RecenterCustomDesc;
+            Assert.Equal(string.Format(OncoScanResource.ResourceManager.GetString(expectedMessage), description, faultyValue), message);
         }
 
         [Fact]
