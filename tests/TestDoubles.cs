@@ -18,7 +18,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public string[] FileNames { get; set; }
         public string FileName { get { return FileNames == null ? null : FileNames.FirstOrDefault(); } }
         public string ErrorMessage { get; set; }
-        public IIxmelorAnalysisOpenFileServiceAddSourceDialog New() { return this; }
+        public IIxmelorAnalysisOpenFileServiceAddSourceDialog New()
+        {
+            return this;
+        }
         public void AddExtension(string filterName, string[] extensions) { }
         public string DefaultFilter { get; set; }
         public string CurrentSelectedFilter { get; set; }
@@ -30,7 +33,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public bool IsLockedVerification { get; set; }
         public string InitialDirectory { get; set; }
         public List<string> SpecialFolders { get; set; }
-        public bool? ShowModalDialog(List<string> folders) { return FileNames != null; }
+        public bool? ShowModalDialog(List<string> folders)
+        {
+            return FileNames != null;
+        }
     }
 
     /// <summary>
@@ -39,7 +45,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
     internal class FakeSaveFileDialog : IIxmelorSaveFileDialogService
     {
         public string FileName { get; set; }
-        public IIxmelorSaveFileDialogService New() { return this; }
+        public IIxmelorSaveFileDialogService New()
+        {
+            return this;
+        }
         public void AddExtension(string filterName, string[] extensions) { }
         public string DefaultFilter { get; set; }
         public string DefaultFileName { get; set; }
@@ -49,7 +58,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public string OKButtonText { get; set; }
         public string InitialDirectory { get; set; }
         public bool CheckPathExists { get; set; }
-        public bool? ShowModalDialog(List<string> folders) { return FileName != null; }
+        public bool? ShowModalDialog(List<string> folders)
+        {
+            return FileName != null;
+        }
     }
 
     /// <summary>
@@ -60,11 +72,26 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public List<string> Errors { get; } = new List<string>();
         public List<string> Informations { get; } = new List<string>();
         public DialogState DialogState { get; set; }
-        public IMessageBoxService New() { return this; }
-        public void ShowError(string message) { Errors.Add(message); }
-        public void ShowWarning(string message) { Errors.Add(message); }
-        public void ShowInformation(string message) { Informations.Add(message); }
-        public void ShowSuccess(string message) { Informations.Add(message); }
+        public IMessageBoxService New()
+        {
+            return this;
+        }
+        public void ShowError(string message)
+        {
+            Errors.Add(message);
+        }
+        public void ShowWarning(string message)
+        {
+            Errors.Add(message);
+        }
+        public void ShowInformation(string message)
+        {
+            Informations.Add(message);
+        }
+        public void ShowSuccess(string message)
+        {
+            Informations.Add(message);
+        }
         public void ShowOkCancel(string message, CustomDialogIcons icon) { }
         public void ShowYesNo(string message, CustomDialogIcons icon) { }
     }
