@@ -5,6 +5,7 @@ using System.Linq;
 using Microsoft.Practices.Prism.Events;
 using Unity;
 using Xunit;
+using Zensaro.AnalysisApplication.Host;
 using Zensaro.AnalysisApplication.Infrastructure;
 using Zensaro.AnalysisApplication.ViewModel;
 using Zensaro.Core.Common;
@@ -38,8 +39,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         private static WorkflowWithoutView CreateWorkflow()
         {
             var container = new UnityContainer();
-            container.RegisterInstance<ILogger>(new FakeLogger());
-            container.RegisterInstance<ISystemConfigurationInfo>(new FakeSystemConfiguration());
+            container.RegisterInstance<ILogger>(new Logger());
+            container.RegisterInstance<ISystemConfigurationInfo>(new SystemConfigurationInfo());
             return new WorkflowWithoutView(container);
         }
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Zensaro.AnalysisApplication.Host;
 using Zensaro.AnalysisApplication.Infrastructure;
 using Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection;
-using Zensaro.Core.Common;
 using Zensaro.WorkflowFramework;
 
 namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
@@ -96,18 +96,6 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
         public void ShowYesNo(string message, CustomDialogIcons icon) { }
     }
 
-    internal class FakeLogger : ILogger
-    {
-        public void Write(string message, Category category, Severity severity) { }
-        public void Write(Exception exception, Severity severity) { }
-    }
-
-    internal class FakeSystemConfiguration : ISystemConfigurationInfo
-    {
-        public IEnumerable<string> InputSamplePaths { get; set; } = new string[0];
-        public string OutputResultsPath { get; set; }
-    }
-
     /// <summary>
     /// A selection table on the input table of a workflow file of the example's library, as the
     /// workflow view models build it, with its host services and a temporary folder for files.
@@ -122,8 +110,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
             Folder = Directory.CreateTempSubdirectory("oncoscan").FullName;
             WorkflowFile = Path.Combine(AppContext.BaseDirectory, workflowFile);
             Table = new InputTable(new DBWorkflowDataAccess().GetDataSourceColumns(WorkflowFile));
-            ViewModel = new CelFileSelectionTableViewModel(Table, OpenFileDialog, SaveFileDialog, MessageBox, new FakeLogger(),
-                "OncoScan", new FakeSystemConfiguration(), null, Suffix);
+            ViewModel = new CelFileSelectionTableViewModel(Table, OpenFileDialog, SaveFileDialog, MessageBox, new Logger(),
+                "OncoScan", new SystemConfigurationInfo { InputSamplePaths = new string[0] }, null, Suffix);
         }
 
         public string Folder { get; }
