@@ -402,6 +402,28 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.Tests
                 Assert.Equal(new[] { "S1_A.CEL", "K1_A.CEL" }, fixture.FileNamesOf(0));
                 Assert.Equal("K1", fixture.ViewModel.Rows[1].ResultFileName.FileName);
                 Assert.Equal("K1.v2", fixture.InputValue(1, "ResultFile"));
+
+                fixture.Suffix.Value = "run.2";
+                kept.Rows[0][kept.Columns.First(c => c.ColumnName == "ATChannelCelFile")] = fixture.PathOf("K2_A");
+                kept.Rows[0][kept.Columns.First(c => c.ColumnName == "ResultFile")] = "K2.run.2";
+
+                fixture.ViewModel.UpdateTable(kept);
+
+                Assert.Equal("K2", fixture.ViewModel.Rows[2].ResultFileName.FileName);
+            }
+        }
+
+        [Fact]
+        public void ADisposedTableNoLongerFollowsItsInputTable()
+        {
+            using (var fixture = new TableFixture())
+            {
+                fixture.AddFiles(0, "S1_A.CEL");
+                fixture.ViewModel.Dispose();
+
+                fixture.Table.Rows = new InputRow[0];
+
+                Assert.Empty(fixture.Table.Rows);
             }
         }
 

@@ -1036,12 +1036,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection
                         {
                             if (column.ColumnType == ColumnViewModelType.ResultColumn)
                             {
-                                if (!string.IsNullOrWhiteSpace(_suffixProperty.Value))
+                                if (!string.IsNullOrWhiteSpace(_suffixProperty.Value) && value.EndsWith("." + _suffixProperty.Value))
                                 {
-                                    // TrimEnd takes a character set: every trailing character that
-                                    // occurs anywhere in the suffix is removed, followed by any
-                                    // trailing dots.
-                                    value = value.TrimEnd(_suffixProperty.Value.ToCharArray()).TrimEnd('.');
+                                    // The dot and suffix that FinalFileName appended are removed again.
+                                    value = value.Substring(0, value.Length - _suffixProperty.Value.Length - 1);
                                 }
                                 row.ResultFileName.SetFileName(value);
                             }
@@ -1065,6 +1063,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection
             catch (Exception ex)
             {
                 _logger.Write(ex, Severity.Error);
+                var msg = _messageBox.New();
+                msg.ShowError(ex.Message);
             }
         }
         
@@ -1552,6 +1552,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection
                 _suffixProperty = null;
             }
 
+            _inputTable.TableUpdated -= OnInputTableUpdated;
             actionOnRowsChanged = null;
         }
         #endregion
@@ -1860,7 +1861,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection
                 Data.Calvin.CalvinData calvinData;
                 // The array ID in the CEL header is what links it to an ARR file; an ARR file
                 // matches when it lists that ID among its GUIDs.
-                Data.Calvin.CalvinProcessor.OpenCalvinData(new FileStream(celFilePath, FileMode.Open, FileAccess.Read, FileShare.Read), out calvinData);
+                using (var celStream = new FileStream(celFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    Data.Calvin.CalvinProcessor.OpenCalvinData(celStream, out calvinData);
+                }
                 Data.Calvin.DataHeader dataHeader = calvinData.DataHeaderLevels["zensaro-calvin-array"];
                 string arrayKey = dataHeader.Parameters["zensaro-array-id"].ValueString;
 
