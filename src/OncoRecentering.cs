@@ -127,7 +127,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     message += "\n\r";
                 }
                 message += string.Format(OncoScanResource.RecenterNeedValue, description);
-                return false;
+                return true;
             }
 
             success = GetDecimalValue(recenterValue, out decimalValue);

@@ -165,8 +165,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             _view.DataContext = this;
 
             _analysisData = Container.Resolve<IAnalysisData>();
-            // Submit starts enabled; the first analysis type change re-evaluates it.
-            SetCanSubmit(true, string.Empty);
+            // Submit starts disabled for want of an analysis type; each change re-evaluates it.
+            VerifySubmitEnabled();
         }
 
         /// <summary>
@@ -350,12 +350,11 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 // if the they just entered the array name, skip array name. Do not create array.array.ext
                 if (_refModelFileName.ToLower().EndsWith(CurrentAnalysisType.ArrayType.ToLower()))
                 {
-                    // A name ending with the array type, in any case, has that text removed before
-                    // the array type and extension are appended, so "MyArr" with array type "Arr"
-                    // gives "MyArr" + ext rather than "MyArr.Arr" + ext. Replace is case-sensitive
-                    // and removes every occurrence, not only the trailing one.
+                    // A name ending with the array type, in any case, has that trailing text removed
+                    // before the array type and extension are appended, so "MyArr" with array type
+                    // "Arr" gives "MyArr" + ext rather than "MyArr.Arr" + ext.
                     refModelFileName = String.Format("{0}{1}",
-                                                     _refModelFileName.Replace(CurrentAnalysisType.ArrayType, ""),
+                                                     _refModelFileName.Substring(0, _refModelFileName.Length - CurrentAnalysisType.ArrayType.Length),
                                                      onlyArrayModelFileName);
                 }
                 else if (!_refModelFileName.EndsWith(onlyArrayModelFileName))
@@ -366,7 +365,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 }
                 else if (_refModelFileName.EndsWith(ext))
                 {
-                    refModelFileName = String.Format("{0}{1}", _refModelFileName.Replace(ext, ""),
+                    refModelFileName = String.Format("{0}{1}", _refModelFileName.Substring(0, _refModelFileName.Length - onlyArrayModelFileName.Length),
                                                      onlyArrayModelFileName);
                 }
                 else

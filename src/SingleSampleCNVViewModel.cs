@@ -59,7 +59,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             _transmiss = Container.Resolve<IIxmelorTransmiss>();
             _analysisData = Container.Resolve<IAnalysisData>();
             _messageBox = Container.Resolve<IMessageBoxService>();
-            SetCanSubmit(true, string.Empty);
+            VerifySubmitEnabled();
         }
 
         public override object View
@@ -149,6 +149,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                         var messageBox = this.Container.Resolve<IMessageBoxService>().New();
                         messageBox.ShowWarning(ex.Message);
                     }
+                    VerifySubmitEnabled();
                 }
                 finally
                 {
@@ -587,18 +588,18 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     // A saved reference model from LoadUserSettings takes precedence. Only when
                     // none was restored and exactly one model exists is that one chosen
                     // automatically.
-                    if (CurrentRefModelFile == null && RefModelCollection.Count() == 1)
+                    if (CurrentRefModelFile == null && RefModelCollection != null && RefModelCollection.Count() == 1)
                         CurrentRefModelFile = RefModelCollection.First();
 
                     if (recenter.IsRecenteringAvailable(this.CurrentAnalysisType.DbName) )
                     {
                         _showRecentering.Value = Visibility.Visible;
+                        _view.gridSetup.RowDefinitions[4].Height = GridLength.Auto;
                     }
                     else
                     {
                         // Without recentering the row holding those controls is collapsed to zero
-                        // height. Nothing here sets the row height back, and _showRecentering is
-                        // never set back to hidden.
+                        // height; a later type with recentering sets it back to its size.
                         _view.gridSetup.RowDefinitions[4].Height = new GridLength(0);
                     }
 
@@ -651,7 +652,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                             {
                                 // FirstOrDefault can return null here if the file exists but is
                                 // not in the collection, which leaves no model selected.
-                                CurrentRefModelFile = RefModelCollection.FirstOrDefault(a => a.Value == referencemodefile);
+                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referencemodefile);
                             }
                             else
                             {

@@ -88,9 +88,9 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             _analysisData = container.Resolve<IAnalysisData>();
             _messageBox = container.Resolve<IMessageBoxService>();
 
-            // Submit starts enabled with no reason. It is rechecked by VerifySubmitEnabled once an
-            // analysis type, folder or row change arrives.
-            SetCanSubmit(true, string.Empty);
+            // Submit starts disabled for want of an analysis type. It is rechecked by
+            // VerifySubmitEnabled once an analysis type, folder or row change arrives.
+            VerifySubmitEnabled();
         }
 
         #region ICommand properties
@@ -228,6 +228,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                         IMessageBoxService messageBoxService = Container.Resolve<IMessageBoxService>().New();
                         messageBoxService.ShowWarning(e.Message);
                     }
+                    VerifySubmitEnabled();
                 }
                 finally
                 {
@@ -796,7 +797,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
                     // A lone copy-number model is picked automatically only when the saved
                     // settings gave none.
-                    if (CurrentRefModelFile == null && RefModelCollection.Count() == 1)
+                    if (CurrentRefModelFile == null && RefModelCollection != null && RefModelCollection.Count() == 1)
                     {
                         CurrentRefModelFile = RefModelCollection.First();
                     }
@@ -810,7 +811,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     }
 
                     if (recenter.IsRecenteringAvailable(CurrentAnalysisType.DbName))
+                    {
                         _showRecentering.Value = Visibility.Visible;
+                        _view.gridSetup.RowDefinitions[4].Height = GridLength.Auto;
+                    }
                     else
                         _view.gridSetup.RowDefinitions[4].Height = new GridLength(0);
                        
@@ -867,7 +871,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                                 // When the file exists but is not in the collection,
                                 // FirstOrDefault gives null and the selection is cleared without a
                                 // message.
-                                CurrentRefModelFile = RefModelCollection.FirstOrDefault(a => a.Value == referencemodefile);
+                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referencemodefile);
                             }
                             else
                             {
@@ -880,7 +884,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                             somaticMutation = Path.Combine(_transmiss.LibraryPath, item.Value);
                             if (File.Exists(somaticMutation))
                             {
-                                CurrentSomaticMutationRefModelFile = SomaticMutationRefModelCollection.FirstOrDefault(s => s.Value == somaticMutation);
+                                CurrentSomaticMutationRefModelFile = SomaticMutationRefModelCollection?.FirstOrDefault(s => s.Value == somaticMutation);
                             }
                             else
                             {
