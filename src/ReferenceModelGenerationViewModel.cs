@@ -365,8 +365,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 }
                 else if (_refModelFileName.EndsWith(ext))
                 {
-                    refModelFileName = String.Format("{0}{1}", _refModelFileName.Substring(0, _refModelFileName.Length - onlyArrayModelFileName.Length),
-                                                     onlyArrayModelFileName);
+                    refModelFileName = _refModelFileName;
                 }
                 else
                 {
