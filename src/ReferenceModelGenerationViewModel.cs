@@ -210,7 +210,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     {
                         switch (kvp.Key)
                         {
-                            case "minRequiredFiles":
+                            case OncoScanParameterKeys.MinSamples:
                                 int value;
                                 if (int.TryParse(kvp.Value, out value))
                                     _hasRequiredNumOfSamples = true;
@@ -222,15 +222,15 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                                 _minSamples = value;
                                 break;
 
-                            case "recommendMinFiles":
+                            case OncoScanParameterKeys.RecommendedMinSamples:
                                 _recommendedMinSamples = kvp.Value;
                                 break;
 
-                            case "recommendMinMale":
+                            case OncoScanParameterKeys.RecommendedMinMales:
                                 _recommendedMinMales = kvp.Value;
                                 break;
 
-                            case "recommendMinFemale":
+                            case OncoScanParameterKeys.RecommendedMinFemales:
                                 _recommendedMinFemales = kvp.Value;
                                 break;
                         }
@@ -522,7 +522,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             {
                 var para = new PairParameter();
                 para.ArrayType = CurrentAnalysisType.ArrayType;
-                para.Table = Table.Clone() as InputTable;
+                para.Table = Table.Clone();
                 EventAggregator.GetEvent<KeepPairListEvent>().Publish(new TransferEventArgs
                 {
                     TransType = TransferType.A2CPublishData,
