@@ -317,14 +317,12 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         protected override bool OnSubmit(string workflowName, IAnalysisInfo analysisInfo, out string message)
         {
             message = null;
-            var messageBox = string.Empty;
 
             // First check if the user made changes after the names were auto-generated
             if (_celFileSelectionVM.HasChangedSinceAutoGeneratingNames)
             {
-                messageBox = OncoScanResource.GeneratedChanged;
                 var dialog = _messageBox.New();
-                dialog.ShowOkCancel(messageBox, CustomDialogIcons.Question);
+                dialog.ShowOkCancel(OncoScanResource.GeneratedChanged, CustomDialogIcons.Question);
                 if (dialog.DialogState != DialogState.Yes)
                     return false;
             }
@@ -437,7 +435,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             // Final setup
             workflowParameters.UserSettingsFile = transmiss.UserSettingsFilePath;
 
-            analysisInfo.ModuleInfo.WorkflowInputParameters = (IWorkflowInputParameters)workflowParameters;
+            analysisInfo.ModuleInfo.WorkflowInputParameters = workflowParameters;
 
             // Append analysis info
             if (analysisInfoCollections.AppendAnalysisInfo(analysisInfo))
@@ -706,14 +704,13 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             // This is a complete file-name ending, not a bare extension, so only files whose names
             // end in it are offered.
-            const string _extAllowed = "som_thresh.txt";
+            const string extAllowed = "som_thresh.txt";
             var openFileDialog = Container.Resolve<IIxmelorAnalysisOpenFileServiceAddSourceDialog>().New();
             
-            var defaultFilter = String.Format(_extAllowed);
-            openFileDialog.AddExtension(defaultFilter, new[] { _extAllowed});
+            openFileDialog.AddExtension(extAllowed, new[] { extAllowed});
             openFileDialog.Multiselect = false;
-            openFileDialog.DefaultFilter = defaultFilter;
-            openFileDialog.CurrentSelectedFilter = _extAllowed;
+            openFileDialog.DefaultFilter = extAllowed;
+            openFileDialog.CurrentSelectedFilter = extAllowed;
             openFileDialog.ArrayTypeFilter = null;
             openFileDialog.ShowEnableOtherLocations = false;
 
@@ -827,7 +824,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             catch (Exception e)
             {
                 string message = String.Format(IxmelorResource.LogFormat, MethodBase.GetCurrentMethod().Name, e.Message, e.Source, e.StackTrace);
-                Logger.Write(message, Category.Exception, Zensaro.Core.Common.Severity.Error);
+                Logger.Write(message, Category.Exception, Severity.Error);
             }
             OnPropertyChanged("IsSomaticMutationSelectionEnabled", "IsRefModelSelectionEnabled", "CelFileSelectionVM");
           
@@ -853,7 +850,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 // gathered and reported in one dialog instead of stopping the restore.
                 if (oSetting != null && oSetting.Settings != null)
                 {
-                    string referencemodefile = string.Empty;
+                    string referenceModelFile = string.Empty;
 
                     string somaticMutation = string.Empty;
                     string somaticMutationThresholdFile = string.Empty;
@@ -865,13 +862,13 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                         if (item.Key == IxmelorResource.UserSettingReferenceModelFileKey)
                         {
                             // Reference Model File
-                            referencemodefile = Path.Combine(_transmiss.LibraryPath, item.Value);
-                            if (File.Exists(referencemodefile))
+                            referenceModelFile = Path.Combine(_transmiss.LibraryPath, item.Value);
+                            if (File.Exists(referenceModelFile))
                             {
                                 // When the file exists but is not in the collection,
                                 // FirstOrDefault gives null and the selection is cleared without a
                                 // message.
-                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referencemodefile);
+                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referenceModelFile);
                             }
                             else
                             {
