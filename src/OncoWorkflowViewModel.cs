@@ -38,14 +38,14 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             get
             {
-                return CurrentAnalysisType == null ? false : true;                
+                return CurrentAnalysisType != null;
             }
         }
         #endregion
 
         #region Constructors
         /// <summary>
-        /// Intiializes a new instance of the <see cref="OncoWorkflowViewModel" /> class.
+        /// Initializes a new instance of the <see cref="OncoWorkflowViewModel" /> class.
         /// </summary>
         /// 
         /// <param name="container">

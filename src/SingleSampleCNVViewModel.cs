@@ -86,7 +86,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             get
             {
-                return CurrentAnalysisType == null ? false : true;
+                return CurrentAnalysisType != null;
             }
         }
 
@@ -185,13 +185,11 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         protected override bool OnSubmit(string workflowName, IAnalysisInfo analysisInfo, out string message)
         {
             message = null;
-            string callBackStatus = string.Empty;
             if (_celFileSelectionVM.HasChangedSinceAutoGeneratingNames)
             {
-                callBackStatus = OncoScanResource.GeneratedChanged;
-                var diaLog = _messageBox.New();
-                diaLog.ShowOkCancel(callBackStatus, CustomDialogIcons.Warning);
-                if (diaLog.DialogState != DialogState.Yes)
+                var dialog = _messageBox.New();
+                dialog.ShowOkCancel(OncoScanResource.GeneratedChanged, CustomDialogIcons.Warning);
+                if (dialog.DialogState != DialogState.Yes)
                 {
                     return false;
                 }
@@ -199,9 +197,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
            
             if (this.CurrentRefModelFile == null)
             {
-                var diaLog = _messageBox.New();
-                var str = OncoScanResource.RefModelFileIsNull;
-                diaLog.ShowError(str);
+                var dialog = _messageBox.New();
+                dialog.ShowError(OncoScanResource.RefModelFileIsNull);
                 return false;
             }
 
@@ -214,9 +211,9 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 // the user must confirm before going on.
                 if ( Table.Rows.Count() > 1 )
                 {
-                    var diaLog = _messageBox.New();
-                    diaLog.ShowOkCancel(OncoScanResource.RecenterMoreThanSample, CustomDialogIcons.Warning);
-                    if (diaLog.DialogState != DialogState.Yes)
+                    var dialog = _messageBox.New();
+                    dialog.ShowOkCancel(OncoScanResource.RecenterMoreThanSample, CustomDialogIcons.Warning);
+                    if (dialog.DialogState != DialogState.Yes)
                     {
                         return false;
                     }   
@@ -227,8 +224,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 recenter.ValidateAdjustmentSelections(ref validationErrorMessages);
                 if (!string.IsNullOrEmpty(validationErrorMessages))
                 {
-                    var diaLog = _messageBox.New();
-                    diaLog.ShowError(validationErrorMessages);
+                    var dialog = _messageBox.New();
+                    dialog.ShowError(validationErrorMessages);
                     return false;
                 }
 
@@ -259,11 +256,11 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
             // row.
             if (WorkflowUtilities.VerifyResultFileNames(resultFileNames, out suggestedFileNames, OutputFolder, this.Container))
             {
-                var diaLog = Container.Resolve<IValidatorMessageBoxService>().ValidatorNew();
-                diaLog.ColumnNames = new Tuple<string, string>("Original Result File Name", "New Result File Name");
-                diaLog.ColumnValues = suggestedFileNames.Select(kvp => new Tuple<string, string>(resultFileNames[kvp.Key].Item1, kvp.Value)).ToList();
-                diaLog.ShowValidatorOkCancel(OncoScanResource.ResultFilesExistMsg, CustomDialogIcons.Warning);
-                if (diaLog.DialogState != DialogState.Yes)
+                var dialog = Container.Resolve<IValidatorMessageBoxService>().ValidatorNew();
+                dialog.ColumnNames = new Tuple<string, string>("Original Result File Name", "New Result File Name");
+                dialog.ColumnValues = suggestedFileNames.Select(kvp => new Tuple<string, string>(resultFileNames[kvp.Key].Item1, kvp.Value)).ToList();
+                dialog.ShowValidatorOkCancel(OncoScanResource.ResultFilesExistMsg, CustomDialogIcons.Warning);
+                if (dialog.DialogState != DialogState.Yes)
                 {
                     return false;
                 }
@@ -313,11 +310,10 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                                                     AnalysisSuffix,
                                                     optParameters) { UserSettingsFile = transmiss.UserSettingsFilePath };
             analysisInfo.ModuleInfo.WorkflowInputParameters = wInputParameters;
-            bool flag = aics.AppendAnalysisInfo(analysisInfo);
             // Only after the analysis is queued are the defaults updated and the form reset
             // through OnAnalysisTypeChanged. The dashboard is then brought forward. On failure the
             // user's entries stay in place.
-            if (flag)
+            if (aics.AppendAnalysisInfo(analysisInfo))
             {
                 GettingLatestUserSetting();
                 OnAnalysisTypeChanged();
@@ -339,37 +335,37 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         /// </summary>
         private void VerifySubmitEnabled()
         {
-            bool flag = true;
-            string info = string.Empty;
+            bool canSubmit = true;
+            string whyNotCanSubmit = string.Empty;
 
-            if (flag)
+            if (canSubmit)
             {
                 if (this.CurrentAnalysisType == null)
                 {
-                    info = OncoScanResource.AnalysisTypeIsNull;
-                    flag = false;
+                    whyNotCanSubmit = OncoScanResource.AnalysisTypeIsNull;
+                    canSubmit = false;
                 }
             }
 
-            if (flag)
+            if (canSubmit)
             {
                 if (this.CurrentAnnotationDatabase == null)
                 {
-                    info = OncoScanResource.AnnotationDatabaseIsNull;
-                    flag = false;
+                    whyNotCanSubmit = OncoScanResource.AnnotationDatabaseIsNull;
+                    canSubmit = false;
                 }
             }
 
-            if (flag)
+            if (canSubmit)
             {
                 if (string.IsNullOrEmpty(OutputFolder))
                 {
-                    info = OncoScanResource.OutputFolderIsNull;
-                    flag = false;
+                    whyNotCanSubmit = OncoScanResource.OutputFolderIsNull;
+                    canSubmit = false;
                 }
             }
 
-            if (flag)
+            if (canSubmit)
             {
                
                 // When the selection table does not exist yet, the sample-count check is skipped
@@ -380,13 +376,13 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                     if (cfsvm != null)
                         if (cfsvm.Rows.Count == 0)
                         {
-                            info = OncoScanResource.NoCELFiles;
-                            flag = false;
+                            whyNotCanSubmit = OncoScanResource.NoCELFiles;
+                            canSubmit = false;
                         }
                 }
             }
 
-            SetCanSubmit(flag, info);
+            SetCanSubmit(canSubmit, whyNotCanSubmit);
         }
 
         public AnnotationDatabase CurrentAnnotationDatabase
@@ -666,8 +662,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
                     if (!string.IsNullOrWhiteSpace(missingFiles))
                     {
-                        var diaLog = _messageBox.New();
-                        diaLog.ShowError(string.Format(OncoScanResource.LastUsedFilesMissing, _transmiss.LibraryPath, missingFiles));
+                        var dialog = _messageBox.New();
+                        dialog.ShowError(string.Format(OncoScanResource.LastUsedFilesMissing, _transmiss.LibraryPath, missingFiles));
                     }
 
                 }
@@ -776,8 +772,8 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
         private void ExecuteCallBack(string callBackStatus)
         {
-            var diaLog = this.Container.Resolve<IMessageBoxService>().New();
-            diaLog.ShowWarning(callBackStatus);
+            var dialog = this.Container.Resolve<IMessageBoxService>().New();
+            dialog.ShowWarning(callBackStatus);
         }
 
         private void OutputFolderCommandFunction()
