@@ -519,15 +519,14 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis.CelFileSelection
         private CellLocation GetLocation(FrameworkElement element, DragEventArgs e)
         {
             var pos = e.GetPosition(element);
-            // This is a quarter of the height, despite the name. For a 20-pixel cell, Y below 5 is
-            // Top, 5 up to 15 is Middle, and 15 or more is Bottom.
-            var oneThird = element.ActualHeight / 4;
+            // For a 20-pixel cell, Y below 5 is Top, 5 up to 15 is Middle, and 15 or more is Bottom.
+            var oneQuarter = element.ActualHeight / 4;
 
-            if (pos.Y < oneThird)
+            if (pos.Y < oneQuarter)
             {
                 return CellLocation.Top;
             }
-            if (pos.Y < element.ActualHeight - oneThird)
+            if (pos.Y < element.ActualHeight - oneQuarter)
             {
                 return CellLocation.Middle;
             }
