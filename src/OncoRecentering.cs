@@ -66,15 +66,15 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
         {
             string analysisValue = string.Empty;
 
-            decimal absValue;
-            if (!GetDecimalValue(CustomValue, out absValue))
+            decimal decimalValue;
+            if (!GetDecimalValue(CustomValue, out decimalValue))
                 return string.Empty;
 
             // The sign is inverted for the engine. Example: "0.5" gives "-0.5", and "-0.5" gives
             // "0.5". Zero without a sign becomes "-0".
             if (!_customValue.StartsWith("-"))
                 analysisValue = "-";  
-            analysisValue = analysisValue + Math.Abs(absValue);
+            analysisValue = analysisValue + Math.Abs(decimalValue);
             return analysisValue;
         }
 
@@ -91,14 +91,11 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
 
         private bool GetDecimalValue(string stringValue, out decimal decimalValue)
         {
-            bool success = false;
-
             try
             {
                 // TryParse uses the current culture, so the accepted decimal separator depends on
                 // the user's locale.
-                success = decimal.TryParse(stringValue, out decimalValue);
-                return success;
+                return decimal.TryParse(stringValue, out decimalValue);
             }
             catch (Exception)
             {
