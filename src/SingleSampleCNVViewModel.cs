@@ -634,7 +634,7 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                 var setting = userSettings.GetSettingsForArrayAndWorkflow(CurrentAnalysisType.ArrayType, Path.GetFileName(CurrentAnalysisType.DbName));
                 if (setting != null && setting.Settings != null)
                 {
-                    string referencemodefile = string.Empty;
+                    string referenceModelFile = string.Empty;
                     string missingFiles = null;
                     foreach (KeyValuePair<string, string> kvp in setting.Settings)
                     {
@@ -643,12 +643,12 @@ namespace Zensaro.AnalysisApplication.OncoScanAnalysis
                             // Stored model paths are relative to the library path. A saved model
                             // that no longer exists on disk is collected into the missing-files
                             // message instead of being selected.
-                            referencemodefile = Path.Combine(_transmiss.LibraryPath, kvp.Value);
-                            if (File.Exists(referencemodefile))
+                            referenceModelFile = Path.Combine(_transmiss.LibraryPath, kvp.Value);
+                            if (File.Exists(referenceModelFile))
                             {
                                 // FirstOrDefault can return null here if the file exists but is
                                 // not in the collection, which leaves no model selected.
-                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referencemodefile);
+                                CurrentRefModelFile = RefModelCollection?.FirstOrDefault(a => a.Value == referenceModelFile);
                             }
                             else
                             {
